@@ -8,8 +8,7 @@ public class Note : MonoBehaviour {
     [ SerializeField ] GameObject m_activateThis;
 	
 	/// <summary>
-	/// Stops trigger repeats, but OnInteract never checks it, so clicking a found note counts it
-	/// again.
+	/// Stops a found note from being counted again, by trigger or by click.
 	/// </summary>
 	bool m_found;
     public static int s_found;
@@ -18,6 +17,8 @@ public class Note : MonoBehaviour {
 
 	public void OnInteract() {
 		Debug.Log("OnInteract Note: " + name);
+		if (m_found)
+			return;
 
 		StartCoroutine(ShowNote());
 	}
@@ -112,7 +113,7 @@ public class Note : MonoBehaviour {
             SkyMonster.Go();
         }
 
-        // Checks for exactly 5, so a count pushed past 5 by repeat clicks never wins.
+        // Each note counts once, so the fifth note read wins.
         if (s_found == 5)
         {
             s_won = true;
