@@ -29,7 +29,7 @@ namespace UnityEngine {
 
 		public Renderer renderer => GetComponent<Renderer>();
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-		public Component AddComponent(string type) => AddComponent(Type.GetType("UnityEngine." + type) ?? Type.GetType(type));
+		public Component AddComponent(string type) => AddComponent(Type.GetType("UnityEngine." + type));
 
 		Component AddComponent(Type type) {
 			var c = (Component)Activator.CreateInstance(type, true);

@@ -4,10 +4,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The engine and the scripts keep static state, so the tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
-// Each test starts on a new "The Scene", built but not yet woken, with no note found, and reads what
+// The engine and the scripts keep static state, so the tests stay in this one class, run one at a
+// time. Each test starts on a new "The Scene", built but not yet woken, with no note found, and reads what
 // the stand-in prints.
 public class GameTests {
 	readonly StringWriter m_out = new StringWriter();
