@@ -52,7 +52,7 @@ namespace UnityEngine {
 	public class Component : Object {
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
-		public override string name { get => gameObject.name; set => gameObject.name = value; }
+		public override string name => gameObject.name;
 		public Renderer renderer => GetComponent<Renderer>();
 		public AudioSource audio => GetComponent<AudioSource>();
 		public GUIText guiText => GetComponent<GUIText>();
