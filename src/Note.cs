@@ -123,6 +123,10 @@ public class Note : MonoBehaviour {
 
     void Awake()
     {
+        // A new level starts a new count with no note shown.
+        s_found = 0;
+        s_won = false;
+        s_showingNote = false;
         MonsterAlive = false;
     }
 }

@@ -7,12 +7,13 @@ public class Player : MonoBehaviour {
     [ SerializeField ] float m_interactDistance = 1;
 
     /// <summary>
-    /// Static, so it keeps its value across scene loads while s_instance is replaced.
+    /// Static, and set again when a new level's player wakes.
     /// </summary>
     static bool s_inControl = true;
     
     void Awake() {
         s_instance = this;
+        s_inControl = true;
     }
 
     public static bool InControl {

@@ -25,7 +25,7 @@ public class SkyMonster : MonoBehaviour {
     }
 
     public static void Go() {
-        // s_gone is static and never reset, so the sky watcher starts at most once per run.
+        // s_gone is reset when a level wakes a new watcher, so it starts at most once per level.
         if (s_gone == false) {
             s_gone = true;
             s_instance.m_animation.Play();
@@ -68,6 +68,8 @@ public class SkyMonster : MonoBehaviour {
 
     void Awake() {
         s_instance = this;
+        s_gone = false;
+        s_endRush = false;
     }
 	
 

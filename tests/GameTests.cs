@@ -134,6 +134,18 @@ public class GameTests {
 
 	[Fact]
 	public void OneNoteIsShownAtATimeAndEachCountsOnce() {
+		// Caught while a note is open, the next game starts in control and its notes still show.
+		var creature = Find("Creature 2");
+		Program.Play("");
+		Find("Note 2").SendMessage("OnInteract", null, SendMessageOptions.DontRequireReceiver);
+		creature.transform.position = new Vector3(0, 1, 1.5f);
+		creature.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -1));
+		creature.active = true;
+		Program.Play("");
+		Assert.Contains("Loading level END", Output);
+		Program.Load("The Scene");
+		Program.Play("");
+		Assert.True(Player.InControl);
 		Find("Player").transform.position = new Vector3(0, 1, 4);
 		Program.Play("Mouse0");
 		Assert.Equal(1, Note.s_found);
@@ -163,6 +175,16 @@ public class GameTests {
 		Program.Play("*150");
 		Assert.Contains("Loading level END", Output);
 		Assert.Contains("You found all the locations.", Output);
+		// A new game in the same run starts with no note found and the watcher asleep, hidden from by ducking.
+		Program.Load("The Scene");
+		Find("Player").transform.position = new Vector3(0, 1, -60);
+		Program.Play("Space");
+		Assert.False(Note.s_won || Note.s_found > 0 || SkyMonster.LitUp);
+		Program.Play("");
+		Assert.True(SkyMonster.LitUp);
+		Take("");
+		SkyMonster.Go();
+		Assert.Contains("Sky root animation plays", Output);
 	}
 
 	[Fact]
