@@ -15,9 +15,9 @@ public class EndGameRush : MonoBehaviour {
 		set {
 			// Setting active on a parent does not reach its children here, so each direct child is
 			// toggled as well.
-			foreach (GameObject m_monster in m_monsters) {
-				m_monster.active = value;
-				foreach (Transform child in m_monster.transform) {
+			foreach (GameObject monster in m_monsters) {
+				monster.active = value;
+				foreach (Transform child in monster.transform) {
 					child.gameObject.active = value;
 				}
 			}
