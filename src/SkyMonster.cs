@@ -83,11 +83,7 @@ public class SkyMonster : MonoBehaviour {
 
 
 	void Update () {
-		var canSee = CanSeePlayer;
-
-
-				
-		if (canSee) {
+		if (CanSeePlayer) {
 			// Usually high above the player, so the 2 unit catch only applies when the player gets
 			// this close.
 			if ((m_raycastTo.position - transform.position).magnitude < 2) {
